@@ -1,0 +1,22 @@
+using System.Drawing;
+using QRCoder;
+
+namespace ZoomCtrl
+{
+    class QRCodeUtil
+    {
+        private static QRCodeGenerator qrGenerator = new QRCodeGenerator();
+
+        public QRCodeUtil()
+        {
+        }
+
+        public Bitmap generateQrCode( string text )
+        {
+            var data = qrGenerator.CreateQrCode(text, QRCodeGenerator.ECCLevel.Q);
+            var code = new QRCode(data);
+            var img = code.GetGraphic(20);
+            return img;
+        }
+    }
+}
