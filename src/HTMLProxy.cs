@@ -493,29 +493,29 @@ function changeHTMLLanguage( bSupportJP )
             }
             if ( request.RawUrl.IndexOf(png4apple) >= 0 )
             {
-                OutputImageResponse(response, callerFormInst, png4apple);
                 response.StatusCode = 200;
+                OutputImageResponse(response, callerFormInst, png4apple);
                 response.Close();
                 return true;
             }
             if ( request.RawUrl.IndexOf(png4google) >= 0 )
             {
-                OutputImageResponse(response, callerFormInst, png4google);
                 response.StatusCode = 200;
+                OutputImageResponse(response, callerFormInst, png4google);
                 response.Close();
                 return true;
             }
             if ( request.RawUrl.IndexOf("/jscommon/change.js") >= 0 )
             {
-                OutputJScriptResponse(response, callerFormInst);
                 response.StatusCode = 200;
+                OutputJScriptResponse(response, callerFormInst);
                 response.Close();
                 return true;
             }
             if ( request.RawUrl.IndexOf("/css/change.css") >= 0 )
             {
-                OutputCSSStyleResponse(response);
                 response.StatusCode = 200;
+                OutputCSSStyleResponse(response);
                 response.Close();
                 return true;
             }
@@ -534,30 +534,30 @@ function changeHTMLLanguage( bSupportJP )
                         callerFormInst.SendShortcutToZoom(queryShortcut);
                         bSearch = true;
                     }
-                    OutputStatusResponse(response, callerFormInst, bSearch);
                     response.StatusCode = 200;
+                    OutputStatusResponse(response, callerFormInst, bSearch);
                     response.Close();
                     return true;
                 }
                 else if ( queryQuit != null )
                 {
                     callerFormInst.QuitFromZoomConnection();
-                    OutputStatusResponse(response, callerFormInst, true);
                     response.StatusCode = 200;
+                    OutputStatusResponse(response, callerFormInst, true);
                     response.Close();
                     return true;
                 }
                 else if ( queryResp != null )
                 {
                     callerFormInst.HandleAlertDialog(queryResp);
-                    OutputStatusResponse(response, callerFormInst, true);
                     response.StatusCode = 200;
+                    OutputStatusResponse(response, callerFormInst, true);
                     response.Close();
                     return true;
                 }
             }
-            OutputHTMLResponse(response);
             response.StatusCode = 200;
+            OutputHTMLResponse(response);
             response.Close();
             return true;
         }
