@@ -59,8 +59,8 @@ namespace ZoomCtrl
         {
             this.Invoke(new MethodInvoker(() =>
             {
-                var elemWindow = FindMeetingWindow();
-                if (strShortcut.Length == 0 || elemWindow == null)
+                var elemWindow = (strShortcut.Length == 0) ? null : FindMeetingWindow();
+                if (elemWindow == null)
                 {
                     return;
                 }

@@ -5,7 +5,6 @@
 // The meeting opens, muted and with video off, the first time the desktop is read.
 using System;
 using System.Windows.Forms;
-using ZoomCtrl;
 
 namespace ZoomCtrl.Stubs
 {
