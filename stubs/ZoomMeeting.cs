@@ -12,6 +12,10 @@ namespace ZoomCtrl.Stubs
     {
         private static bool bOpened;
         private readonly bool bSupportJP = (new MyRegistry().GetSystemLocaleName() == "ja-JP");
+        private readonly string strMute;
+        private readonly string strUnmute;
+        private readonly string strStopVideo;
+        private readonly string strStartVideo;
         private readonly Button btnMIC;
         private readonly Button btnVideo;
         private Form frmParticipants;
@@ -32,14 +36,14 @@ namespace ZoomCtrl.Stubs
             Text = ZoomName("Zoom Meeting", "Zoom ミーティング");
             KeyPreview = true;
             KeyDown += ZoomMeeting_KeyDown;
-            btnMIC = NewButton(ZoomName("Unmute", "ミュート解除"), (s, e) => SetMIC(btnMIC.Text == ZoomName("Unmute", "ミュート解除")));
-            btnVideo = NewButton(ZoomName("Start Video", "ビデオの開始"), (s, e) =>
-            {
-                bool bVideoOn = (btnVideo.Text == ZoomName("Stop Video", "ビデオの停止"));
-                btnVideo.Text = bVideoOn ? ZoomName("Start Video", "ビデオの開始") : ZoomName("Stop Video", "ビデオの停止");
-            });
+            strMute = ZoomName("Mute", "ミュート");
+            strUnmute = ZoomName("Unmute", "ミュート解除");
+            strStopVideo = ZoomName("Stop Video", "ビデオの停止");
+            strStartVideo = ZoomName("Start Video", "ビデオの開始");
+            btnMIC = NewButton(strUnmute, (s, e) => SetMIC(btnMIC.Text == strUnmute));
+            btnVideo = NewButton(strStartVideo, (s, e) => btnVideo.Text = (btnVideo.Text == strStopVideo) ? strStartVideo : strStopVideo);
             var btnHostRequest = NewButton("Host: ask to unmute", (s, e) => ShowPopup(ZoomName("The host would like you to unmute", "ホストがミュート解除を求めています"),
-                NewButton(ZoomName("Unmute", "ミュート解除"), (s2, e2) => SetMIC(true)),
+                NewButton(strUnmute, (s2, e2) => SetMIC(true)),
                 NewButton(ZoomName("Stay Muted", "ミュートのまま"), null)));
             var btnHostMute = NewButton("Host: mute", (s, e) =>
             {
@@ -83,7 +87,7 @@ namespace ZoomCtrl.Stubs
 
         private void SetMIC(bool bUnmute)
         {
-            btnMIC.Text = bUnmute ? ZoomName("Mute", "ミュート") : ZoomName("Unmute", "ミュート解除");
+            btnMIC.Text = bUnmute ? strMute : strUnmute;
         }
 
         private string ZoomName(string strEnglish, string strJapanese)
