@@ -265,7 +265,7 @@ function initializeButtons()
 function changeHTMLLanguage( bSupportJP )
 {
   if (bSupportJP) {
-    document.title.innerText = 'ZOOMリモートWEBサービス';
+    document.title = 'ZOOMリモートWEBサービス';
     let oTag = document.getElementById('KeyH3');
     oTag.innerText = 'ZOOMリモートWEBサービス';
     oTag = document.getElementById('KeyA');
@@ -287,7 +287,7 @@ function changeHTMLLanguage( bSupportJP )
     oTag = document.getElementById('KeyC');
     oTag.innerText = 'ステータス再表示';
   } else {
-    document.title.innerText = 'ZOOM Remote Web Service';
+    document.title = 'ZOOM Remote Web Service';
     let oTag = document.getElementById('KeyH3');
     oTag.innerText = 'ZOOM Remote Web Service';
     oTag = document.getElementById('KeyA');
@@ -404,7 +404,10 @@ function changeHTMLLanguage( bSupportJP )
                 {
                     return;
                 }
-                ProcessPostRequest(context);
+                if (!ProcessPostRequest(context))
+                {
+                    context.Response.Close();
+                }
             }
             catch (Exception cause)
             {
@@ -426,13 +429,17 @@ function changeHTMLLanguage( bSupportJP )
             case png4apple:
                 var appleImage2 = new Bitmap((Image)image1, 180, 180);
                 appleImage2.Save(ms, System.Drawing.Imaging.ImageFormat.Png);
+                appleImage2.Dispose();
                 break;
             case png4google:
                 var googleImage3 = new Bitmap((Image)image1, 256, 256);
                 googleImage3.Save(ms, System.Drawing.Imaging.ImageFormat.Png);
+                googleImage3.Dispose();
                 break;
             }
             var buf = ms.ToArray();
+            ms.Dispose();
+            image1.Dispose();
             response.ContentType = "image/png";
             response.ContentLength64 = buf.Length;
             response.AddHeader("Date", DateTime.Now.ToString("r"));

@@ -49,8 +49,10 @@ namespace ZoomCtrl {
 
         public void RemoveStartupPathName()
         {
-            var registryKey = Registry.CurrentUser.OpenSubKey(regStartupKeyAt, true);
-            registryKey.DeleteValue(GetExecName());
+            using (var registryKey = Registry.CurrentUser.OpenSubKey(regStartupKeyAt, true))
+            {
+                registryKey.DeleteValue(GetExecName());
+            }
         }
 
         public string GetSystemLocaleName()

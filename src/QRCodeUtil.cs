@@ -14,7 +14,7 @@ namespace ZoomCtrl
         public Bitmap generateQrCode( string text )
         {
             var data = qrGenerator.CreateQrCode(text, QRCodeGenerator.ECCLevel.Q);
-            var code = new QRCode(data);
+            var code = new QRCoder.QRCode(data);
             var img = code.GetGraphic(20);
             return img;
         }

@@ -54,6 +54,8 @@ namespace ZoomCtrl.Tests
             var strText = App.client.SendAsync(request).Result.Content.ReadAsStringAsync().Result;
             Assert.Contains("you have sent headers:", strText);
             Assert.Contains("X-Remote: phone", strText);
+            // A method that neither GET nor POST takes is still answered, not left hanging.
+            Assert.True(App.client.SendAsync(new HttpRequestMessage(HttpMethod.Delete, "/")).Result.IsSuccessStatusCode);
         }
 
         // A browser polls on one keep-alive connection: each answer must be closed.
