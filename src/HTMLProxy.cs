@@ -420,26 +420,26 @@ function changeHTMLLanguage( bSupportJP )
             return string.Equals(expected.Method, requested,
                 StringComparison.CurrentCultureIgnoreCase);
         }
-        private static void OutputImageResponse(HttpListenerResponse response, Form1 callerForm, string PngImage )
+        private static void OutputImageResponse(HttpListenerResponse response, Form1 callerForm, string strPngPath )
         {
-            var image1 = new Bitmap(callerForm.GetType(), "zoom-icon-logo256.png");
+            var logoImage = new Bitmap(callerForm.GetType(), "zoom-icon-logo256.png");
             var ms = new MemoryStream();
-            switch (PngImage)
+            switch (strPngPath)
             {
             case png4apple:
-                var appleImage2 = new Bitmap((Image)image1, 180, 180);
-                appleImage2.Save(ms, System.Drawing.Imaging.ImageFormat.Png);
-                appleImage2.Dispose();
+                var appleImage = new Bitmap(logoImage, 180, 180);
+                appleImage.Save(ms, System.Drawing.Imaging.ImageFormat.Png);
+                appleImage.Dispose();
                 break;
             case png4google:
-                var googleImage3 = new Bitmap((Image)image1, 256, 256);
-                googleImage3.Save(ms, System.Drawing.Imaging.ImageFormat.Png);
-                googleImage3.Dispose();
+                var googleImage = new Bitmap(logoImage, 256, 256);
+                googleImage.Save(ms, System.Drawing.Imaging.ImageFormat.Png);
+                googleImage.Dispose();
                 break;
             }
             var buf = ms.ToArray();
             ms.Dispose();
-            image1.Dispose();
+            logoImage.Dispose();
             response.ContentType = "image/png";
             response.ContentLength64 = buf.Length;
             response.AddHeader("Date", DateTime.Now.ToString("r"));
