@@ -179,8 +179,7 @@ function CBZoomButton( responseText, depth, bDialog )
   oButton.style.backgroundColor = GButtonGRAY;
   oButton = document.getElementById('KeyC');
   oButton.style.backgroundColor = CButtonGRAY;
-  let dataArray = new Array();
-  dataArray = responseText.split(',')
+  let dataArray = responseText.split(',')
   let valA = dataArray[0];
   let valV = dataArray[1];
   let valQ = dataArray[2];
@@ -458,9 +457,8 @@ function changeHTMLLanguage( bSupportJP )
 
         private static void OutputStatusResponse(HttpListenerResponse response, Form1 callerForm, bool bSearch )
         {
-            string strStatus = "";
             var zstat = callerForm.GetZoomStatus(bSearch);
-            strStatus = zstat.bMICUnmute.ToString() + ","
+            string strStatus = zstat.bMICUnmute.ToString() + ","
                 + zstat.bVideoOn.ToString() + ","
                 + zstat.bLeaveNotExist.ToString() + ","
                 + zstat.bPlistNotExist.ToString() + ","

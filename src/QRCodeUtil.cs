@@ -15,8 +15,7 @@ namespace ZoomCtrl
         {
             var data = qrGenerator.CreateQrCode(text, QRCodeGenerator.ECCLevel.Q);
             var code = new QRCoder.QRCode(data);
-            var img = code.GetGraphic(20);
-            return img;
+            return code.GetGraphic(20);
         }
     }
 }
